@@ -1,0 +1,1 @@
+namespace LightBuzz.Kinect4Azure.Avateering { internal class NamespaceDoc { } }
