@@ -36,5 +36,25 @@ namespace LightBuzz.Kinect4Azure
             Marshal.Copy(jpegBufferPtr, jpegBuffer, 0, jpegBuffer.Length);
             return jpegBuffer;
         }
+
+        /// <summary>
+        /// JPEG decompressor.
+        /// </summary>
+        public static byte[] Decode(byte[] jpeg, int width, int height)
+        {
+            // The native decoder writes packed RGB, three bytes a pixel, into this buffer.
+            byte[] rawData = new byte[width * height * 3];
+
+            unsafe
+            {
+                fixed (byte* jpegPtr = jpeg)
+                fixed (byte* rawPtr = rawData)
+                {
+                    NativeMethods.lightbuzz_jpeg_decompress((IntPtr)jpegPtr, (IntPtr)rawPtr, (ulong)jpeg.Length);
+                }
+            }
+
+            return rawData;
+        }
     }
 }

@@ -181,7 +181,7 @@ namespace LightBuzz.Kinect4Azure
                     Version = _kinect.Version;
                     SyncInJackConnected = _kinect.SyncInJackConnected;
                     SyncOutJackConnected = _kinect.SyncOutJackConnected;
-                    CameraType = _kinect.Version.FirmwareSignature.ToString() == "Msft" ? CameraType.NFOV : CameraType.WFOV;
+                    CameraType = _kinect.Version.FirmwareSignature.ToString() == "Msft" ? CameraType.Kinect : CameraType.Orbbec;
 
 					_isOpen = true;
 				}
@@ -394,10 +394,9 @@ namespace LightBuzz.Kinect4Azure
                 }
 
 				_isOpen = false;
-                _isRunning = false;
 
-                // The tracker is shut down before the cameras stop. The event is set last, so a
-                // waiting Close wakes only after the device is disposed.
+                // The tracker is shut down before the cameras stop. Running is cleared and the
+                // event set last, so a waiting Close returns only after the device is disposed.
                 CoordinateMapper?.Release();
                 _tracker?.Shutdown();
                 _tracker?.Dispose();
@@ -406,6 +405,7 @@ namespace LightBuzz.Kinect4Azure
                 _kinect?.StopImu();
                 _kinect?.Dispose();
                 _kinect = null;
+                _isRunning = false;
                 _streamingEvent.Set();
 
                 Logger.Log($"{CameraType} sensor {Configuration.DeviceIndex} ({SerialNumber}): Streaming stopped.", LogType.Info, "LIGHTBUZZ");

@@ -41,10 +41,10 @@ namespace LightBuzz.Kinect4Azure
             }
 
             origin = new Vector3D(o.X, o.Y, o.Z);
-            // Height is computed from n, not from the flipped normal, so its sign matches the
-            // normal that was passed in. For example, n=(0,1,0) and o=(0,2,0) give height 2 with
-            // normal (0,-1,0).
-            height = n.X * o.X + n.Y * o.Y + n.Z * o.Z;
+            // Height is the offset d of normal . p + d = 0, from the flipped normal, so Distance
+            // is 0 on the plane. For example, n=(0,1,0) and o=(0,2,0) give height 2 with normal
+            // (0,-1,0).
+            height = -(normal.X * o.X + normal.Y * o.Y + normal.Z * o.Z);
         }
 
         // zero values of the plane
