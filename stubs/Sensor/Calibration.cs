@@ -20,12 +20,6 @@ namespace Microsoft.Azure.Kinect.Sensor
         /// <summary>The transformation from each sensor to each other, indexed source * Num + target.</summary>
         public Extrinsics[] DeviceExtrinsics;
 
-        /// <summary>The depth mode.</summary>
-        public DepthMode DepthMode;
-
-        /// <summary>The color resolution.</summary>
-        public ColorResolution ColorResolution;
-
         /// <summary>
         /// Projects a point in millimetres in the source sensor's space to a pixel of the target
         /// camera; null when the point is behind that camera.

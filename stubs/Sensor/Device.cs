@@ -88,9 +88,7 @@ namespace Microsoft.Azure.Kinect.Sensor
             {
                 DepthCameraCalibration = Camera(depth),
                 ColorCameraCalibration = Camera(color),
-                DeviceExtrinsics = Enumerable.Repeat(identity, (int)CalibrationDeviceType.Num * (int)CalibrationDeviceType.Num).ToArray(),
-                DepthMode = _device.Configuration.DepthMode,
-                ColorResolution = _device.Configuration.ColorResolution
+                DeviceExtrinsics = Enumerable.Repeat(identity, (int)CalibrationDeviceType.Num * (int)CalibrationDeviceType.Num).ToArray()
             };
         }
 
