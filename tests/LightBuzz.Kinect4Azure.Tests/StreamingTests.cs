@@ -143,12 +143,12 @@ namespace LightBuzz.Kinect4Azure.Tests
             device.BodyIndexMap = Enumerable.Range(0, Scene.DepthWidth * Scene.DepthHeight).Select(i => (byte)(i % 3 == 0 ? 1 : 255)).ToArray();
             Configuration configuration = Small();
             configuration.ModelPath = "missing.onnx";
+            configuration.EnableBodyTracking = true;
 
             KinectSensor sensor = null;
             (Frame frame, string log) = Scene.Logged(() =>
             {
                 sensor = KinectSensor.Create(configuration);
-                configuration.EnableBodyTracking = true;
                 sensor.Open();
                 Frame next = Scene.Next(sensor);
                 sensor.Close();
