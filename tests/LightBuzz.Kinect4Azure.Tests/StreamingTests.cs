@@ -5,7 +5,6 @@ using System.Threading;
 using LightBuzz.Kinect4Azure;
 using Microsoft.Azure.Kinect.Sensor;
 using Xunit;
-using K4ABT = Microsoft.Azure.Kinect.BodyTracking;
 
 namespace LightBuzz.Kinect4Azure.Tests
 {
