@@ -78,7 +78,7 @@ KinectSensor sensor = KinectSensor.Create(configuration);
 Console.WriteLine($"Sensor {sensor.SerialNumber}: {sensor.CameraType}, open: {sensor.IsOpen}");
 sensor.Open();
 
-string folder = Path.Combine(Path.GetTempPath(), "lightbuzz-example");
+string folder = Path.Combine(Path.GetTempPath(), "depth-camera-recording");
 VideoRecorder recorder = new VideoRecorder(new VideoConfiguration
 {
     Path = folder,

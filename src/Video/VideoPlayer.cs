@@ -382,15 +382,16 @@ namespace LightBuzz.Kinect4Azure.Video
                     float speed = Math.Max(0.1f, Speed); // Minimum speed is 0.1f
                     // The wait is the recorded gap to the next frame; the last frame has no next
                     // one, so it waits 0.
-                    Thread.Sleep((int)(deltaTimeDifference.Milliseconds / speed));
+                    Thread.Sleep((int)(deltaTimeDifference.TotalMilliseconds / speed));
 
                     if (Loop)
                     {
-                        // With Loop set, the last index wraps to 0 before the advance step below
-                        // runs.
+                        // With Loop set, the last index wraps to 0, and the next pass shows
+                        // frame 0 before advancing.
                         if (_index == Timestamps.Count - 1)
                         {
                             _index = 0;
+                            continue;
                         }
                     }
 

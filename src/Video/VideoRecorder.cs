@@ -221,7 +221,7 @@ namespace LightBuzz.Kinect4Azure.Video
                         Timestamps.Add(frame.Timestamp);
                     }
                 }
-                else if (IsSaving && !IsRecording)
+                else if (IsSaving && !IsRecording && _queue.Count == 0)
                 {
                     // Reached only after Stop, once every queued frame is written, so the settings
                     // and timestamp files come last; clearing IsSaving makes this run once per
@@ -238,8 +238,6 @@ namespace LightBuzz.Kinect4Azure.Video
                     IsSaving = false;
 
                     OnRecordingCompleted?.Invoke();
-
-                    _event.Reset();
                 }
             }
         }

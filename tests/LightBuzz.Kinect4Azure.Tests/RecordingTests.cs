@@ -11,8 +11,8 @@ namespace LightBuzz.Kinect4Azure.Tests
 {
     public class RecordingTests
     {
-        static readonly string Folder = Path.Combine(Path.GetTempPath(), "lightbuzz-tests", "recording");
-        static readonly string Partial = Path.Combine(Path.GetTempPath(), "lightbuzz-tests", "partial");
+        static readonly string Folder = Path.Combine(Path.GetTempPath(), "depth-camera-tests", "recording");
+        static readonly string Partial = Path.Combine(Path.GetTempPath(), "depth-camera-tests", "partial");
 
         /// <summary>
         /// Records seven frames at 5 frames a second from a live sensor, to a full recording and
@@ -114,7 +114,7 @@ namespace LightBuzz.Kinect4Azure.Tests
             Thread.Sleep(player.Duration);
             Assert.InRange(player.TimeElapsed.TotalMilliseconds, 1, player.Duration.TotalMilliseconds / 2);
 
-            // With Loop the position wraps from the last frame.
+            // With Loop the position wraps from the last frame to the first, which shows again.
             player.Speed = 4;
             player.Loop = true;
             double last = 0;
@@ -122,7 +122,7 @@ namespace LightBuzz.Kinect4Azure.Tests
             for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end && !wrapped; Thread.Sleep(5))
             {
                 double now = player.TimeElapsed.TotalMilliseconds;
-                wrapped = now < last;
+                wrapped = now == 0 && last > 0;
                 last = now;
             }
             Assert.True(wrapped);
@@ -135,7 +135,7 @@ namespace LightBuzz.Kinect4Azure.Tests
         [Fact]
         public void BrokenRecordingsThrowTheirMessages()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "lightbuzz-tests", "broken");
+            string folder = Path.Combine(Path.GetTempPath(), "depth-camera-tests", "broken");
             Directory.CreateDirectory(folder);
             File.Delete(Path.Combine(folder, "configuration.configuration"));
             string nl = Environment.NewLine;
