@@ -65,16 +65,18 @@ namespace LightBuzz.Kinect4Azure
 		{
 			if (other == null) return null;
 
-			// The pixel bytes are copied so the new source shares no buffer with other.
-			byte[] data = new byte[other.Data.Length];
-			Array.Copy(other.Data, data, data.Length);
+			// The pixel bytes and the point cloud are copied so the new source shares no buffer
+			// with other. Data stays null for a format that was not decoded.
+			byte[] data = other.Data?.ToArray();
 
 			return new ColorFrameSource()
 			{
 				Width = other.Width,
 				Height = other.Height,
+				Stride = other.Stride,
 				Format = other.Format,
-				Data = data
+				Data = data,
+				PointCloud = other.PointCloud?.ToArray()
 			};
 		}
 

@@ -298,15 +298,13 @@ namespace LightBuzz.Kinect4Azure
         /// <returns>The hash code for the current object.</returns>
         public override int GetHashCode()
         {
-            // XOR of the field hashes; the order of terms does not change the result.
-            return DeviceIndex.GetHashCode()
-                ^ FPS.GetHashCode()
+            // XOR of the hashes of the fields that Equals compares, so equal configurations hash
+            // alike; the order of terms does not change the result.
+            return FPS.GetHashCode()
                 ^ DepthMode.GetHashCode()
                 ^ ColorFormat.GetHashCode()
                 ^ ColorResolution.GetHashCode()
                 ^ SyncedImagesOnly.GetHashCode()
-                ^ EnableColorPointCloud.GetHashCode()
-                ^ EnableDepthPointCloud.GetHashCode()
                 ^ Smoothing.GetHashCode()
                 ^ Timeout.GetHashCode();
         }

@@ -64,7 +64,9 @@ namespace LightBuzz.Kinect4Azure
 			{
 				Width = other.Width,
 				Height = other.Height,
-				Data = data
+				Stride = other.Stride,
+				Data = data,
+				PointCloud = other.PointCloud?.ToArray()
 			};
 		}
 

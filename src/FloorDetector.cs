@@ -306,9 +306,11 @@ namespace LightBuzz.Kinect4Azure
 
                 Vector3D normal = Vector3D.Cross(sample2 - sample1, sample3 - sample1).Normalized;
 
-                // Resample until the plane is roughly perpendicular to the up direction
+                // Resample until the plane is roughly perpendicular to the up direction; each
+                // resample counts as a try, and no plane is found once the tries run out.
                 while (Math.Abs(Vector3D.Dot(normal, imu3)) < Cosine22Deg)
                 {
+                    if (++total_plane_fit_tries >= max_tries) return floor_plane;
                     sample2 = data[random.Next(0, point_range)];
                     sample3 = data[random.Next(0, point_range)];
                     normal = Vector3D.Cross(sample2 - sample1, sample3 - sample1).Normalized;

@@ -77,10 +77,10 @@ namespace LightBuzz.Kinect4Azure
                     tilt = (float)Math.Atan2(Sample.X, Math.Sqrt(Sample.Y * Sample.Y + Sample.Z * Sample.Z));
                     break;
                 case Axis.Y:
-                    tilt = (float)Math.Atan2(Sample.Z, Math.Sqrt(Sample.X * Sample.X + Sample.Y * Sample.Y));
+                    tilt = (float)Math.Atan2(Sample.Y, Math.Sqrt(Sample.X * Sample.X + Sample.Z * Sample.Z));
                     break;
                 case Axis.Z:
-                    tilt = (float)Math.Atan2(Sample.Y, Math.Sqrt(Sample.X * Sample.X + Sample.Z * Sample.Z));
+                    tilt = (float)Math.Atan2(Sample.Z, Math.Sqrt(Sample.X * Sample.X + Sample.Y * Sample.Y));
                     break;
             }
 

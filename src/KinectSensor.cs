@@ -392,7 +392,15 @@ namespace LightBuzz.Kinect4Azure
                         }
                     }
                 }
-
+            }
+			catch (Exception ex)
+			{
+				// Exceptions end streaming and are logged; the finally block still releases the
+				// device.
+				Logger.Log($"{ex}", LogType.Error, "LIGHTBUZZ");
+			}
+			finally
+			{
 				_isOpen = false;
 
                 // The tracker is shut down before the cameras stop. Running is cleared and the
@@ -410,11 +418,6 @@ namespace LightBuzz.Kinect4Azure
 
                 Logger.Log($"{CameraType} sensor {Configuration.DeviceIndex} ({SerialNumber}): Streaming stopped.", LogType.Info, "LIGHTBUZZ");
             }
-			catch (Exception ex)
-			{
-				// Exceptions end streaming and are only logged.
-				Logger.Log($"{ex}", LogType.Error, "LIGHTBUZZ");
-			}
         }
 
         private void OnSend(object state)
@@ -430,8 +433,12 @@ namespace LightBuzz.Kinect4Azure
 			// Cleared first so Update returns null at once and the loop stops producing frames.
 			_isOpen = false;
 
-            _tokenSource.Cancel();
-            _tokenSource.Dispose();
+            // A second Close finds the source cancelled and disposed, and leaves it.
+            if (!_tokenSource.IsCancellationRequested)
+            {
+                _tokenSource.Cancel();
+                _tokenSource.Dispose();
+            }
 
             // Waits until all the sensors are disposed.
             while (_isRunning)

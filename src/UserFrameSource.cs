@@ -64,6 +64,7 @@ namespace LightBuzz.Kinect4Azure
 			{
 				Width = other.Width,
 				Height = other.Height,
+				Stride = other.Stride,
 				Data = data
 			};
 		}

@@ -11,8 +11,8 @@ namespace LightBuzz.Kinect4Azure.Video
     public class VideoPlayer
     {
         /// <summary>
-        /// _index is shared between the caller's thread and the playback thread. Only the Seek
-        /// setter takes _lock.
+        /// _index is shared between the caller's thread and the playback thread. The Seek setter
+        /// and the playback thread's advance take _lock, so _index stays a valid frame.
         /// </summary>
         private VideoConfiguration _configuration;
         private Thread _thread;
@@ -116,19 +116,21 @@ namespace LightBuzz.Kinect4Azure.Video
             {
                 lock (_lock)
                 {
-                    // Rounds up and clamps to a valid index. With 100 frames, 0.5 gives 50 and 1.0
-                    // gives 100, which is clamped to 99.
-                    _index = (int)Math.Ceiling(Timestamps.Count * value);
+                    // Rounds up and clamps to a valid index before _index takes it. With 100
+                    // frames, 0.5 gives 50 and 1.0 gives 100, which is clamped to 99.
+                    int index = (int)Math.Ceiling(Timestamps.Count * value);
 
-                    if (_index < 0)
+                    if (index < 0)
                     {
-                        _index = 0;
+                        index = 0;
                     }
 
-                    if (_index >= Timestamps.Count)
+                    if (index >= Timestamps.Count)
                     {
-                        _index = Timestamps.Count - 1;
+                        index = Timestamps.Count - 1;
                     }
+
+                    _index = index;
                 }
             }
         }
@@ -249,8 +251,8 @@ namespace LightBuzz.Kinect4Azure.Video
         /// </summary>
         public void Stop()
         {
-            // Stop only clears IsPlaying and the event; the playback thread keeps running and
-            // advancing _index.
+            // Stop clears IsPlaying and the event; the playback thread keeps running but no longer
+            // advances _index until Start.
             _event.Reset();
 
             IsPlaying = false;
@@ -371,9 +373,12 @@ namespace LightBuzz.Kinect4Azure.Video
                     DateTime deltaTimeCurrent = Timestamps[_index];
                     TimeSpan deltaTimeDifference = TimeSpan.Zero;
 
-                    if (_index < Timestamps.Count - 1)
+                    lock (_lock)
                     {
-                        deltaTimeDifference = Timestamps[_index + 1] - deltaTimeCurrent;
+                        if (_index < Timestamps.Count - 1)
+                        {
+                            deltaTimeDifference = Timestamps[_index + 1] - deltaTimeCurrent;
+                        }
                     }
 
                     // Speed scales the delay between frames. A 33 ms gap plays in about 16 ms at
@@ -384,10 +389,10 @@ namespace LightBuzz.Kinect4Azure.Video
                     // one, so it waits 0.
                     Thread.Sleep((int)(deltaTimeDifference.TotalMilliseconds / speed));
 
-                    if (Loop)
+                    if (Loop && IsPlaying && !IsPaused)
                     {
-                        // With Loop set, the last index wraps to 0, and the next pass shows
-                        // frame 0 before advancing.
+                        // With Loop set, the last index wraps to 0 while playing, and the next
+                        // pass shows frame 0 before advancing.
                         if (_index == Timestamps.Count - 1)
                         {
                             _index = 0;
@@ -395,13 +400,16 @@ namespace LightBuzz.Kinect4Azure.Video
                         }
                     }
 
-                    if (!IsPaused)
+                    if (IsPlaying && !IsPaused)
                     {
                         // Without Loop the index stops at the last frame and the loop keeps
                         // running until Dispose.
-                        if (_index + 1 < Timestamps.Count)
+                        lock (_lock)
                         {
-                            _index++;
+                            if (_index + 1 < Timestamps.Count)
+                            {
+                                _index++;
+                            }
                         }
                     }
                 }

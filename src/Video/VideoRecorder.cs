@@ -86,7 +86,12 @@ namespace LightBuzz.Kinect4Azure.Video
 
             Directory.CreateDirectory(Configuration.Path);
 
-            _queue.Clear();
+            // Under the lock, so the worker never dequeues from or adds to what is being cleared.
+            lock (_lock)
+            {
+                _queue.Clear();
+                Timestamps.Clear();
+            }
 
             _event.Reset();
 
@@ -96,8 +101,6 @@ namespace LightBuzz.Kinect4Azure.Video
                 _thread = new Thread(Record) { IsBackground = true };
                 _thread.Start();
             }
-
-            Timestamps.Clear();
 
             IsRecording = true;
             // IsSaving stays true after Stop so the worker writes the closing files once the queue
@@ -162,7 +165,8 @@ namespace LightBuzz.Kinect4Azure.Video
 
                     lock (_lock)
                     {
-                        frame = _queue.Dequeue();
+                        // Start may have cleared the queue since it was counted.
+                        frame = _queue.Count > 0 ? _queue.Dequeue() : null;
                     }
 
                     if (frame != null)
@@ -181,7 +185,7 @@ namespace LightBuzz.Kinect4Azure.Video
 
                         // Each stream file is written only when it is enabled in the configuration
                         // and present in the frame.
-                        if (Configuration.RecordColor && frame.ColorFrameSource != null)
+                        if (Configuration.RecordColor && frame.ColorFrameSource?.Data != null)
                         {
                             byte[] data = VideoHelper.Export(frame.ColorFrameSource);
                             File.WriteAllBytes(pathColor, data);
@@ -218,7 +222,10 @@ namespace LightBuzz.Kinect4Azure.Video
                         }
 
                         // Added only after this frame's files are written.
-                        Timestamps.Add(frame.Timestamp);
+                        lock (_lock)
+                        {
+                            Timestamps.Add(frame.Timestamp);
+                        }
                     }
                 }
                 else if (IsSaving && !IsRecording && _queue.Count == 0)
@@ -230,7 +237,12 @@ namespace LightBuzz.Kinect4Azure.Video
                     string pathTimestamps    = Path.Combine(Configuration.Path, "timestamps.timestamps");
 
                     string configuration = VideoHelper.Export(Configuration);
-                    string timestamps    = VideoHelper.Export(Timestamps);
+                    string timestamps;
+
+                    lock (_lock)
+                    {
+                        timestamps = VideoHelper.Export(Timestamps);
+                    }
 
                     File.WriteAllText(pathConfiguration, configuration);
                     File.WriteAllText(pathTimestamps, timestamps);

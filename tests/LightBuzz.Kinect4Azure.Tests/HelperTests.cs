@@ -58,7 +58,8 @@ namespace LightBuzz.Kinect4Azure.Tests
             Assert.False(configuration.Equals(new Configuration { Timeout = 1 }));
             Assert.False(configuration.Equals(null));
             Assert.Equal(configuration.GetHashCode(), new Configuration { EnableIMU = true }.GetHashCode());
-            Assert.NotEqual(configuration.GetHashCode(), new Configuration { EnableDepthPointCloud = true }.GetHashCode());
+            Assert.Equal(configuration.GetHashCode(), other.GetHashCode());
+            Assert.Equal(configuration.GetHashCode(), new Configuration { EnableColorPointCloud = true, EnableDepthPointCloud = true }.GetHashCode());
 
             CultureInfo culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");

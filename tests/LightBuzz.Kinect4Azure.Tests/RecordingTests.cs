@@ -127,9 +127,44 @@ namespace LightBuzz.Kinect4Azure.Tests
             }
             Assert.True(wrapped);
 
+            // Stopped, the position holds.
             player.Stop();
             Assert.False(player.IsPlaying);
+            Thread.Sleep(100);
+            TimeSpan stopped = player.TimeElapsed;
+            Thread.Sleep(500);
+            Assert.Equal(stopped, player.TimeElapsed);
             player.Dispose();
+        }
+
+        [Fact]
+        public void CopiesKeepEveryFieldAndColorWithoutPixelsIsLeftOut()
+        {
+            // An NV12 color frame has no decoded pixels.
+            Frame frame = new Frame
+            {
+                Timestamp = DateTime.Now,
+                ColorFrameSource = new ColorFrameSource { Width = 2, Height = 1, Stride = 8, PointCloud = new[] { new BGRA { R = 9 } } },
+                DepthFrameSource = new DepthFrameSource { Data = new ushort[2], Width = 2, Height = 1, Stride = 4, PointCloud = new[] { new Short3 { Z = 5 } } },
+                UserFrameSource = new UserFrameSource { Data = new byte[2], Width = 2, Height = 1, Stride = 2 }
+            };
+
+            Frame copy = Frame.Create(frame);
+
+            Assert.Equal((4, 2, 1), (copy.ColorFrameSource.BytesPerPixel, copy.DepthFrameSource.BytesPerPixel, copy.UserFrameSource.BytesPerPixel));
+            Assert.Equal(frame.ColorFrameSource.PointCloud, copy.ColorFrameSource.PointCloud);
+            Assert.Equal(frame.DepthFrameSource.PointCloud, copy.DepthFrameSource.PointCloud);
+
+            string folder = Path.Combine(Path.GetTempPath(), "depth-camera-tests", "nv12");
+            VideoRecorder recorder = new VideoRecorder(new VideoConfiguration { Path = folder });
+            ManualResetEventSlim completed = new ManualResetEventSlim();
+            recorder.OnRecordingCompleted += completed.Set;
+            recorder.Start();
+            recorder.Update(frame);
+            recorder.Stop();
+            Assert.True(completed.Wait(10000));
+            recorder.Dispose();
+            Assert.Equal(new[] { ".depth", ".user" }, Directory.GetFiles(folder, frame.Timestamp.Ticks + ".*").Select(Path.GetExtension).OrderBy(e => e));
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using System.Threading;
+using System.Threading.Tasks;
 using LightBuzz.Kinect4Azure;
 using Microsoft.Azure.Kinect.Sensor;
 using Xunit;
@@ -70,6 +72,22 @@ namespace LightBuzz.Kinect4Azure.Tests
             DeviceConfiguration started = device.Configuration;
             Assert.Equal((FPS.FPS15, ImageFormat.ColorMJPG, Microsoft.Azure.Kinect.Sensor.ColorResolution.R720p, Microsoft.Azure.Kinect.Sensor.DepthMode.NFOV_2x2Binned, false, WiredSyncMode.Master),
                 (started.CameraFPS, started.ColorFormat, started.ColorResolution, started.DepthMode, started.SynchronizedImagesOnly, started.WiredSyncMode));
+
+            // A capture that fails in the loop (a color point cloud without a depth image) ends
+            // streaming, releases the device and lets Close return.
+            StandInDevice broken = Scene.Connect();
+            broken.Color = Scene.Bgra();
+            broken.Depth = null;
+            configuration.ColorFormat = LightBuzz.Kinect4Azure.ColorFormat.BGRA32;
+            configuration.EnableColorPointCloud = true;
+            Scene.Logged(() =>
+            {
+                KinectSensor failed = KinectSensor.Create(configuration);
+                failed.Open();
+                Assert.True(SpinWait.SpinUntil(() => !broken.IsOpen, 5000));
+                Assert.True(Task.Run(failed.Close).Wait(5000));
+                return failed;
+            });
         }
 
         [Fact]
@@ -193,8 +211,8 @@ namespace LightBuzz.Kinect4Azure.Tests
             Assert.Equal((1234, 1f, 0f, 1f), (imu.Accelerometer.Timestamp.Ticks, imu.Accelerometer.Sample.X, imu.Accelerometer.Sample.Y, imu.Accelerometer.Sample.Z));
             Assert.Equal((5678, 0.1f, 0.2f, 0.3f), (imu.Gyroscope.Timestamp.Ticks, imu.Gyroscope.Sample.X, imu.Gyroscope.Sample.Y, imu.Gyroscope.Sample.Z));
             Assert.Equal(45, imu.Accelerometer.Pitch(), 3);
-            Assert.Equal(45, imu.Accelerometer.Yaw(), 3);
-            Assert.Equal(0, imu.Accelerometer.Roll(), 3);
+            Assert.Equal(0, imu.Accelerometer.Yaw(), 3);
+            Assert.Equal(45, imu.Accelerometer.Roll(), 3);
             Assert.Equal(MathF.PI / 4, imu.Accelerometer.Tilt(Axis.X, false), 5);
         }
 
@@ -241,6 +259,11 @@ namespace LightBuzz.Kinect4Azure.Tests
             Assert.Equal(Vector3D.Zero, detector.DetectFloorPlane(floor, new Vector3D(0, -12, 0), 256, identity).normal);
             Assert.Equal(Vector3D.Zero, detector.DetectFloorPlane(floor, rest, 256, new float[] { 1, 0, 0, 1 }).normal);
             Assert.Equal(Vector3D.Zero, detector.DetectFloorPlane(floor.Take(200).ToList(), rest, 256, identity).normal);
+            // The random three-point search gives up on a wall, where no sample is level.
+            List<Vector3D> wall = Enumerable.Range(0, 10000).Select(i => new Vector3D((float)random.NextDouble(), (float)random.NextDouble(), 2)).ToList();
+            Task<Plane> search = Task.Run(() => detector.Update(wall, 0.01f, 0.5f, 0.5f, 1, Vector3D.Up));
+            Assert.True(search.Wait(2000));
+            Assert.Equal(Vector3D.Zero, search.Result.normal);
         }
 
         [Fact]
