@@ -11,8 +11,9 @@ namespace LightBuzz.Kinect4Azure.Video
     public class VideoPlayer
     {
         /// <summary>
-        /// _index is shared between the caller's thread and the playback thread. The Seek setter
-        /// and the playback thread's advance take _lock, so _index stays a valid frame.
+        /// _index is shared between the caller's thread and the playback thread. Start, the Seek
+        /// setter and the playback thread's read of the next gap and its advance take _lock, so
+        /// _index stays a valid frame and one gap is read at one index.
         /// </summary>
         private VideoConfiguration _configuration;
         private Thread _thread;
@@ -230,7 +231,10 @@ namespace LightBuzz.Kinect4Azure.Video
         {
             // Every Start rewinds to the first frame. Only one thread is ever created, so a second
             // Start does not add another.
-            _index = 0;
+            lock (_lock)
+            {
+                _index = 0;
+            }
 
             _event.Reset();
 
@@ -370,11 +374,12 @@ namespace LightBuzz.Kinect4Azure.Video
             {
                 if (_index < Timestamps.Count)
                 {
-                    DateTime deltaTimeCurrent = Timestamps[_index];
                     TimeSpan deltaTimeDifference = TimeSpan.Zero;
 
                     lock (_lock)
                     {
+                        DateTime deltaTimeCurrent = Timestamps[_index];
+
                         if (_index < Timestamps.Count - 1)
                         {
                             deltaTimeDifference = Timestamps[_index + 1] - deltaTimeCurrent;
