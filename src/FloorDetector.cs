@@ -87,8 +87,7 @@ namespace LightBuzz.Kinect4Azure
             var centroid = Vector3D.Zero;
             foreach (int i in inlierIndices)
             {
-                Vector3D vector = new Vector3D(cloudPoints[i].X, cloudPoints[i].Y, cloudPoints[i].Z);
-                centroid += vector;
+                centroid += cloudPoints[i];
             }
             centroid /= inlierIndices.Count;
 
@@ -106,37 +105,37 @@ namespace LightBuzz.Kinect4Azure
                 zz += xyz.Z * xyz.Z;
             }
 
-            //The "detector tensor" is the covariance divided by the poitn count.  Because the points are
+            //The "detector tensor" is the covariance divided by the point count.  Because the points are
             //already centered around 0, we are already in the right reference frame to compute the normals of the plane.
             //This is the same as basis vectors.
 
-            float covarianceXX = yy * zz - yz * yz;
+            float determinantX = yy * zz - yz * yz;
             // These are the determinants of the 2x2 minors of the covariance matrix. The largest
             // one picks the axis that gives the most stable normal.
-            float covarianceXY = xx * zz - xz * xz;
-            float covarianceXZ = xx * yy - xy * xy;
+            float determinantY = xx * zz - xz * xz;
+            float determinantZ = xx * yy - xy * xy;
 
-            float mostAccurateNormalMagnitudeentMagnitude = (float)Math.Max(Math.Max(covarianceXX, covarianceXY), covarianceXZ);
+            float mostAccurateNormalMagnitude = Math.Max(Math.Max(determinantX, determinantY), determinantZ);
 
             // A non-positive determinant means the points are collinear or coincident, so no
             // normal can be found.
-            if (mostAccurateNormalMagnitudeentMagnitude <= 0)
+            if (mostAccurateNormalMagnitude <= 0)
             {
                 return Plane.Zero();
             }
 
             Vector3D normal = Vector3D.Zero; 
-            if (mostAccurateNormalMagnitudeentMagnitude == covarianceXX)
+            if (mostAccurateNormalMagnitude == determinantX)
             {
-                normal = new Vector3D(covarianceXX, xz * yz - xy * zz, xy * yz - xz * yy);
+                normal = new Vector3D(determinantX, xz * yz - xy * zz, xy * yz - xz * yy);
             }
-            else if (mostAccurateNormalMagnitudeentMagnitude == covarianceXY)
+            else if (mostAccurateNormalMagnitude == determinantY)
             {
-                normal = new Vector3D(xz * yz - xy * zz, covarianceXY, xy * xz - yz * xx);
+                normal = new Vector3D(xz * yz - xy * zz, determinantY, xy * xz - yz * xx);
             }
             else
             {
-                normal = new Vector3D(xy * yz - xz * yy, xy * xz - yz * xx, covarianceXZ);
+                normal = new Vector3D(xy * yz - xz * yy, xy * xz - yz * xx, determinantZ);
             }
 
             // The constructor will flip a normal that has positive Y.
@@ -290,9 +289,9 @@ namespace LightBuzz.Kinect4Azure
 
             // All three thresholds are fractions of the point count. Factors that make point_range
             // 0 will make the Random.Next calls throw.
-            int minimum_iterations = (int)((float)data.Count * consensus_factor);
-            int max_tries = (int)((float)data.Count * max_tries_factor);
-            int point_range = (int)((float)data.Count * point_range_factor);
+            int minimum_consensus = (int)(data.Count * consensus_factor);
+            int max_tries = (int)(data.Count * max_tries_factor);
+            int point_range = (int)(data.Count * point_range_factor);
 
             var has_found_plane = false;
             var total_plane_fit_tries = 0;
@@ -331,7 +330,7 @@ namespace LightBuzz.Kinect4Azure
                     {
                         consensus++;
                     }
-                    if (consensus >= minimum_iterations)
+                    if (consensus >= minimum_consensus)
                     {
                         has_found_plane = true;
                         break;
