@@ -100,7 +100,7 @@ namespace LightBuzz.Kinect4Azure
 			{
 				case ImageFormat.ColorMJPG:
 					{
-						data = Jpeg.Decode(image.Memory.ToArray(), image.WidthPixels, image.HeightPixels); ;
+						data = Jpeg.Decode(image.Memory.ToArray(), image.WidthPixels, image.HeightPixels);
 						format = TextureFormat.RGB24;
 
 						break;

@@ -121,7 +121,7 @@ namespace LightBuzz.Kinect4Azure
         {
             // Unlike Plane.Distance, the result is not divided by the normal's length, so it is in
             // meters only when the normal is unit length.
-            return (float)Math.Abs(point.X * X + point.Y * Y + point.Z * Z + W);
+            return Math.Abs(point.X * X + point.Y * Y + point.Z * Z + W);
         }
     }
 }

@@ -65,14 +65,14 @@ namespace LightBuzz.Kinect4Azure
                 _floorDetector = new FloorDetector();
             }
 
-            Vector3D imu_old = new Vector3D(imu.Sample.X, imu.Sample.Y, imu.Sample.Z);
+            Vector3D imu_sample = new Vector3D(imu.Sample.X, imu.Sample.Y, imu.Sample.Z);
             // The accelerometer-to-depth rotation moves the gravity reading into the depth
             // camera's frame, which is the frame of the point cloud.
             float[] rotation = mapper.Calibration.Extrinsics(CalibrationDeviceType.Accel, CalibrationDeviceType.Depth).Rotation;
 
             // A floor window must hold more than 256 sampled points.
-            int cloud_length = 256;
-            Plane plane = _floorDetector.DetectFloorPlane(pointCloud, imu_old, cloud_length, rotation);
+            int minimum_floor_point_count = 256;
+            Plane plane = _floorDetector.DetectFloorPlane(pointCloud, imu_sample, minimum_floor_point_count, rotation);
             return new FloorFrameSource 
             { 
                 Floor = new Floor(plane.normal.X, plane.normal.Y, plane.normal.Z, plane.height) 

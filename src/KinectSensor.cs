@@ -482,7 +482,7 @@ namespace LightBuzz.Kinect4Azure
         public override int GetHashCode()
         {
             // Matches Equals by hashing only the device index.
-            if (Configuration == null) return 0.GetHashCode();
+            if (Configuration == null) return 0;
 
             return Configuration.DeviceIndex.GetHashCode();
         }

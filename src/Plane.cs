@@ -74,7 +74,7 @@ namespace LightBuzz.Kinect4Azure
         {
             // This adds height rather than subtracting it, so the result is a true distance only
             // under the sign convention set by the constructor.
-            return (float)(Math.Abs(point.X * normal.X + point.Y * normal.Y + point.Z * normal.Z + height) / normal.Length);
+            return Math.Abs(point.X * normal.X + point.Y * normal.Y + point.Z * normal.Z + height) / normal.Length;
         }
 
         #endregion Methods
