@@ -367,11 +367,11 @@ namespace LightBuzz.Kinect4Azure.Video
         /// <param name="data">The body frame data.</param>
         public static IList<Body> ImportBodyData(string data)
         {
-            List<Body> dummy = new List<Body>();
+            List<Body> result = new List<Body>();
 
             if (string.IsNullOrEmpty(data))
             {
-                return dummy;
+                return result;
             }
 
             // StringSplitOptions.None keeps empty entries, so every body occupies exactly its line
@@ -430,10 +430,10 @@ namespace LightBuzz.Kinect4Azure.Video
                     });
                 }
 
-                dummy.Add(body);
+                result.Add(body);
             }
 
-            return dummy;
+            return result;
         }
 
         /// <summary>
@@ -445,20 +445,20 @@ namespace LightBuzz.Kinect4Azure.Video
             // Data must not be null, since Split is called on it directly.
             string[] lines = data.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 
-            List<DateTime> dummy = new List<DateTime>();
+            List<DateTime> timestamps = new List<DateTime>();
 
             foreach (string line in lines)
             {
                 DateTime timestamp = DateTime.FromBinary(long.Parse(line));
 
-                dummy.Add(timestamp);
+                timestamps.Add(timestamp);
             }
 
             // Sorted so that index order is time order. Duration, TimeElapsed and the playback
             // delays all rely on that.
-            dummy.Sort((a, b) => a.CompareTo(b));
+            timestamps.Sort((a, b) => a.CompareTo(b));
 
-            return dummy;
+            return timestamps;
         }
 
         /// <summary>
@@ -468,19 +468,19 @@ namespace LightBuzz.Kinect4Azure.Video
         public static ushort[] ImportDepthData(byte[] data)
         {
             // An odd trailing byte is ignored; 5 bytes give 2 samples.
-            ushort[] dummy = new ushort[data.Length / 2];
+            ushort[] samples = new ushort[data.Length / 2];
 
             byte[] b = new byte[2];
 
-            for (int i = 0, n = dummy.Length; i < n; i++)
+            for (int i = 0, n = samples.Length; i < n; i++)
             {
                 b[0] = data[i * 2];
                 b[1] = data[i * 2 + 1];
 
-                dummy[i] = BitConverter.ToUInt16(b, 0);
+                samples[i] = BitConverter.ToUInt16(b, 0);
             }
 
-            return dummy;
+            return samples;
         }
 
         /// <summary>
