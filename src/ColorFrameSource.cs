@@ -1,6 +1,5 @@
 using Microsoft.Azure.Kinect.Sensor;
 
-using System;
 using System.Linq;
 
 using UnityEngine;

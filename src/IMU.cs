@@ -1,4 +1,3 @@
-using Microsoft.Azure.Kinect.Sensor;
 using System;
 
 namespace LightBuzz.Kinect4Azure

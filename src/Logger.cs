@@ -1,5 +1,4 @@
 using System.Text;
-using UnityEngine;
 
 namespace LightBuzz.Kinect4Azure
 {

@@ -1,7 +1,4 @@
-using Microsoft.Azure.Kinect.BodyTracking;
-
 using System;
-using System.Linq;
 
 namespace LightBuzz.Kinect4Azure
 {

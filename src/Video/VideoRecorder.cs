@@ -1,8 +1,6 @@
-using Microsoft.Azure.Kinect.Sensor;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Numerics;
 using System.Threading;
 
 namespace LightBuzz.Kinect4Azure.Video
