@@ -172,7 +172,7 @@ namespace LightBuzz.Kinect4Azure.Video
                     throw new Exception("Video folder does not exist!");
                 }
 
-                string configurationFile = Path.Combine(_path, "configuration.configuration");
+                string configurationFile = Path.Combine(_path, FileNames.Configuration + FileExtensions.Configuration);
 
                 if (!File.Exists(configurationFile))
                 {
@@ -185,7 +185,7 @@ namespace LightBuzz.Kinect4Azure.Video
 
                 // timestamps.timestamps is read without an existence check; a missing file throws
                 // from File.ReadAllText.
-                string timestampsData = File.ReadAllText(Path.Combine(_path, "timestamps.timestamps"));
+                string timestampsData = File.ReadAllText(Path.Combine(_path, FileNames.Timestamps + FileExtensions.Timestamps));
                 Timestamps = new List<DateTime>(VideoHelper.ImportTimestamps(timestampsData));
             }
         }
@@ -289,12 +289,12 @@ namespace LightBuzz.Kinect4Azure.Video
             {
                 long ticks = timestamp.Ticks;
 
-                string colorPath = Path.Combine(Folder, ticks + ".color");
-                string depthPath = Path.Combine(Folder, ticks + ".depth");
-                string userPath = Path.Combine(Folder, ticks + ".user");
-                string bodyPath = Path.Combine(Folder, ticks + ".body");
-                string imuPath = Path.Combine(Folder, ticks + ".imu");
-                string floorPath = Path.Combine(Folder, ticks + ".floor");
+                string colorPath = Path.Combine(Folder, ticks + FileExtensions.Color);
+                string depthPath = Path.Combine(Folder, ticks + FileExtensions.Depth);
+                string userPath = Path.Combine(Folder, ticks + FileExtensions.User);
+                string bodyPath = Path.Combine(Folder, ticks + FileExtensions.Body);
+                string imuPath = Path.Combine(Folder, ticks + FileExtensions.IMU);
+                string floorPath = Path.Combine(Folder, ticks + FileExtensions.Floor);
 
                 ColorFrameSource colorFrame = null;
                 DepthFrameSource depthFrame = null;

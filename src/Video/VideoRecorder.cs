@@ -174,12 +174,12 @@ namespace LightBuzz.Kinect4Azure.Video
                         // one timestamp.
                         long timestamp = frame.Timestamp.Ticks;
 
-                        string pathColor = Path.Combine(Configuration.Path, timestamp + ".color");
-                        string pathDepth = Path.Combine(Configuration.Path, timestamp + ".depth");
-                        string pathUser  = Path.Combine(Configuration.Path, timestamp + ".user");
-                        string pathBody  = Path.Combine(Configuration.Path, timestamp + ".body");
-                        string pathIMU   = Path.Combine(Configuration.Path, timestamp + ".imu");
-                        string pathFloor = Path.Combine(Configuration.Path, timestamp + ".floor");
+                        string pathColor = Path.Combine(Configuration.Path, timestamp + FileExtensions.Color);
+                        string pathDepth = Path.Combine(Configuration.Path, timestamp + FileExtensions.Depth);
+                        string pathUser  = Path.Combine(Configuration.Path, timestamp + FileExtensions.User);
+                        string pathBody  = Path.Combine(Configuration.Path, timestamp + FileExtensions.Body);
+                        string pathIMU   = Path.Combine(Configuration.Path, timestamp + FileExtensions.IMU);
+                        string pathFloor = Path.Combine(Configuration.Path, timestamp + FileExtensions.Floor);
 
                         // Each stream file is written only when it is enabled in the configuration
                         // and present in the frame.
@@ -231,8 +231,8 @@ namespace LightBuzz.Kinect4Azure.Video
                     // Reached only after Stop, once every queued frame is written, so the settings
                     // and timestamp files come last; clearing IsSaving makes this run once per
                     // recording.
-                    string pathConfiguration = Path.Combine(Configuration.Path, "configuration.configuration");
-                    string pathTimestamps    = Path.Combine(Configuration.Path, "timestamps.timestamps");
+                    string pathConfiguration = Path.Combine(Configuration.Path, FileNames.Configuration + FileExtensions.Configuration);
+                    string pathTimestamps    = Path.Combine(Configuration.Path, FileNames.Timestamps + FileExtensions.Timestamps);
 
                     string configuration = VideoHelper.Export(Configuration);
                     string timestamps;
